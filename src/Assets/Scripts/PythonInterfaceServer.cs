@@ -8,6 +8,7 @@ using System.Collections.Generic; // Para Dictionary
 using TMPro; // Se quiser exibir ID na UI
 using System.Diagnostics; // Para Stopwatch (timeout)
 using System.Web; // Para HttpUtility.ParseQueryString
+using Debug = UnityEngine.Debug; // Debug da Unity, não o de System.Diagnostics
 
 public class PythonInterfaceServer : MonoBehaviour
 {
