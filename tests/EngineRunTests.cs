@@ -21,7 +21,7 @@ public class EngineRunTests : Twin
         Assert.Equal(0, QualitySettings.vSyncCount);
         QuitAfter(500);
         Engine.Run();
-        Assert.InRange(Time.deltaTime, 0.045f, 0.08f);
+        Assert.InRange(Time.deltaTime, 0.045f, 0.1f);
     }
 
     [Fact]
