@@ -38,11 +38,7 @@ public class HttpPostTests : Twin
     {
         Frames(1);
         scene.PortManager.SetActuatorValue("Q1_6", true);
-        for (int i = 0; i < 500 && !Log.Contains("[Error] Erro: "); i++)
-        {
-            Frames(1);
-            System.Threading.Thread.Sleep(2);
-        }
+        FramesUntil(() => Log.Contains("[Error] Erro: "), 0.02f, 500);
         Assert.Contains("[Error] Erro: ", Log);
         Assert.True(BoxPosition.x > 0);
     }

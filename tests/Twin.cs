@@ -38,14 +38,20 @@ public abstract class Twin : IDisposable
             Engine.Step(deltaTime);
     }
 
+    // Steps frames, at most that many, until the condition holds, letting other threads work between them.
+    protected void FramesUntil(Func<bool> condition, float deltaTime, int most)
+    {
+        for (int i = 0; i < most && !condition(); i++)
+        {
+            Frames(1, deltaTime);
+            Thread.Sleep(2);
+        }
+    }
+
     // Frames with no time passing until the task ends, so the main thread serves the requests.
     protected T Await<T>(Task<T> task)
     {
-        for (int i = 0; i < 2000 && !task.IsCompleted; i++)
-        {
-            Frames(1, 0);
-            Thread.Sleep(2);
-        }
+        FramesUntil(() => task.IsCompleted, 0, 2000);
         return task.Result;
     }
 

@@ -21,7 +21,7 @@ namespace UnityEngine
 
         internal static void Register(GameObject gameObject) => objects.Add(gameObject);
 
-        internal static IEnumerable<T> Components<T>() => objects.SelectMany(o => o.Components).OfType<T>().ToList();
+        internal static List<T> Components<T>() => objects.SelectMany(o => o.Components).OfType<T>().ToList();
 
         internal static T Find<T>() where T : Object => Components<T>().FirstOrDefault();
 
@@ -43,7 +43,7 @@ namespace UnityEngine
             foreach (Rigidbody body in Components<Rigidbody>().Where(b => !b.isKinematic))
                 body.transform.position += body.linearVelocity * deltaTime;
 
-            List<Collider> colliders = Components<Collider>().ToList();
+            List<Collider> colliders = Components<Collider>();
             foreach (Collider trigger in colliders.Where(c => c.isTrigger))
             {
                 foreach (Collider other in colliders.Where(c => c != trigger && c.GetComponent<Rigidbody>() != null))
