@@ -10,6 +10,9 @@ public class MechanismTests : Twin
     [Fact]
     public void ConveyorDrivesTheBoxBothWaysAndScrollsTheBelt()
     {
+        // A scaled box of the same size in the world rests on the belt all the same.
+        scene.Box.transform.localScale = Vector3.one * 2;
+        scene.Box.GetComponent<BoxCollider>().size = Vector3.one * 0.25f;
         Frames(1);
         scene.PortManager.SetActuatorValue("Q1_6", true);
         Frames(10, 0.1f);
@@ -20,6 +23,7 @@ public class MechanismTests : Twin
         scene.PortManager.SetActuatorValue("Q1_6", false);
         Assert.Equal(Vector3.zero, BoxBody.linearVelocity);
         scene.PortManager.SetActuatorValue("Q1_7", true);
+        scene.PortManager.SetActuatorValue("Q1_6", false); // the other way off leaves it running
         Frames(5, 0.1f);
         Assert.Equal(0.5f, BoxPosition.x, 2);
         Assert.True(scene.ConveyorRenderer.material.mainTextureOffset.y > offsetRight);
@@ -55,6 +59,7 @@ public class MechanismTests : Twin
         Assert.Equal(1f, scene.Punch.transform.position.y, 2);
 
         scene.PortManager.SetActuatorValue("Q1_5", true);
+        scene.PortManager.SetActuatorValue("Q1_4", false); // the other way off leaves it running
         Frames(45);
         Assert.True(Sensor("I0_2") && !Sensor("I0_1"));
         scene.PortManager.SetActuatorValue("Q1_5", false);
@@ -66,6 +71,8 @@ public class MechanismTests : Twin
     public void ResetPutsBoxAndPunchBackAtTheirResetPoints()
     {
         Frames(1);
+        scene.PortManager.SetActuatorValue("Q1_4", true);
+        scene.PortManager.SetActuatorValue("Q1_6", true);
         scene.Box.transform.position = new Vector3(1, 1, 0);
         BoxBody.linearVelocity = Vector3.one;
         BoxBody.angularVelocity = Vector3.one;
@@ -74,6 +81,7 @@ public class MechanismTests : Twin
         scene.Punch.GetComponent<Rigidbody>().linearVelocity = Vector3.down;
 
         scene.Mechanism.ResetMechanismState();
+        Frames(5); // the movements were stopped
 
         Assert.Equal(new Vector3(0, 0.25f, 0), BoxPosition);
         Assert.Equal(Vector3.zero, BoxBody.linearVelocity);

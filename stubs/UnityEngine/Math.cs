@@ -27,6 +27,8 @@ namespace UnityEngine
 
         public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
 
+        public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
+
         public Vector3 normalized => magnitude > 1e-5f ? this * (1f / magnitude) : zero;
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);

@@ -3,11 +3,13 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    // No hierarchy: parent stays null and the local pose is the world pose.
+    // No hierarchy: parent stays null and the local pose and scale are the world ones.
     public class Transform : Component
     {
         public Vector3 position { get; set; }
         public Quaternion rotation { get; set; } = Quaternion.identity;
+        public Vector3 localScale { get; set; } = Vector3.one;
+        public Vector3 lossyScale => localScale;
         public Transform parent => null;
 
         public Vector3 localPosition
@@ -24,7 +26,7 @@ namespace UnityEngine
 
         public Vector3 right => rotation * Vector3.right;
 
-        public Vector3 TransformPoint(Vector3 point) => position + rotation * point;
+        public Vector3 TransformPoint(Vector3 point) => position + rotation * Vector3.Scale(point, lossyScale);
 
         public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
         {
@@ -52,12 +54,13 @@ namespace UnityEngine
         public abstract Bounds bounds { get; }
     }
 
-    // Axis-aligned box that follows its transform's position.
+    // Axis-aligned box that follows its transform's position and scale.
     public class BoxCollider : Collider
     {
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
-        public override Bounds bounds => new Bounds(transform.position + center, size);
+        public override Bounds bounds =>
+            new Bounds(transform.position + Vector3.Scale(center, transform.lossyScale), Vector3.Scale(size, transform.lossyScale));
     }
 
     public class Renderer : Component

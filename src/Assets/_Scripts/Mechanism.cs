@@ -77,6 +77,8 @@ public class Mechanism : MonoBehaviour
     // Movimento
     private Coroutine punchMovementCoroutine;
     private Coroutine conveyorMovementCoroutine;
+    private Vector3 punchMoveDirection; // Direção do movimento ativo do punch (zero se parado)
+    private ConveyorCommandDirection conveyorCommand; // Sentido ativo do conveyor (None se parado)
 
     // Serviços Externos
     private HTTPPostManager httpPostManager;
@@ -169,7 +171,7 @@ public class Mechanism : MonoBehaviour
             if (boxCollider != null)
             {
                 if (boxSupportCheckOffset == Vector3.zero)
-                    boxSupportCheckOffset = Vector3.down * (boxCollider.bounds.extents.y + 0.005f);
+                    boxSupportCheckOffset = Vector3.down * ((boxCollider.bounds.extents.y + 0.005f) / box.transform.lossyScale.y);
                 if (boxSupportCheckHalfExtents == Vector3.zero)
                     boxSupportCheckHalfExtents = new Vector3(
                         boxCollider.bounds.extents.x * 0.95f,
@@ -215,6 +217,7 @@ public class Mechanism : MonoBehaviour
     public void ResetMechanismState()
     {
         Debug.Log("[Mechanism] Reset completo do estado do mecanismo iniciado.");
+        StopAllMovementCoroutines();
         ResetBoxState();
         ResetPunchState();
     }
@@ -289,25 +292,25 @@ public class Mechanism : MonoBehaviour
             case "Q1_4":
                 if (newValue)
                     InitiateMovePunchDown();
-                else
+                else if (punchMoveDirection != Vector3.up) // Só para se não estiver subindo
                     StopPunch();
                 break;
             case "Q1_5":
                 if (newValue)
                     InitiateMovePunchUp();
-                else
+                else if (punchMoveDirection != Vector3.down) // Só para se não estiver descendo
                     StopPunch();
                 break;
             case "Q1_6":
                 if (newValue)
                     InitiateMoveConveyorRight();
-                else
+                else if (conveyorCommand != ConveyorCommandDirection.Left) // Só para se não estiver indo à esquerda
                     StopConveyor();
                 break;
             case "Q1_7":
                 if (newValue)
                     InitiateMoveConveyorLeft();
-                else
+                else if (conveyorCommand != ConveyorCommandDirection.Right) // Só para se não estiver indo à direita
                     StopConveyor();
                 break;
             default:
@@ -400,6 +403,7 @@ public class Mechanism : MonoBehaviour
         {
             StopCoroutine(punchMovementCoroutine);
             punchMovementCoroutine = null;
+            punchMoveDirection = Vector3.zero;
         }
     }
 
@@ -471,6 +475,7 @@ public class Mechanism : MonoBehaviour
         {
             StopCoroutine(conveyorMovementCoroutine);
             conveyorMovementCoroutine = null;
+            conveyorCommand = ConveyorCommandDirection.None;
         }
     }
 
@@ -483,6 +488,7 @@ public class Mechanism : MonoBehaviour
             yield break;
         }
 
+        punchMoveDirection = worldDirection;
         Vector3 targetVelocity = worldDirection.normalized * punchMoveSpeed;
 
         do
@@ -507,6 +513,7 @@ public class Mechanism : MonoBehaviour
             boxRigidbody.isKinematic = false;
         }
 
+        conveyorCommand = commandForTexture;
         Vector3 normalizedTargetDirection = boxTargetDirectionWorld.normalized;
         float textureAnimationSpeed = conveyorTargetSpeed;
 
