@@ -35,12 +35,12 @@ public class FPSLimiter : MonoBehaviour
         Application.targetFrameRate = targetFPS;
     }
 
-    public void SetTargetFPS(int newTargetFPS, bool neuenableVSyncOption)
+    public void SetTargetFPS(int newTargetFPS, bool newEnableVSyncOption)
     {
         targetFPS = newTargetFPS;
-        disableVSync = !neuenableVSyncOption;
+        disableVSync = !newEnableVSyncOption;
 
-        if (neuenableVSyncOption)
+        if (newEnableVSyncOption)
         {
             QualitySettings.vSyncCount = 1;
         }
