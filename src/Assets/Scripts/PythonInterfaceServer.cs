@@ -126,7 +126,7 @@ public class PythonInterfaceServer : MonoBehaviour
         string path = request.Url.AbsolutePath.ToLower(); // Ignora case da URL
         string method = request.HttpMethod.ToUpper();
 
-        string nameParam; // Declaração da variável aqui
+        string nameParam;
 
         // Adiciona cabeçalhos CORS para permitir requisições de outros domínios (útil para scripts locais)
         response.AddHeader("Access-Control-Allow-Origin", "*");
@@ -134,8 +134,8 @@ public class PythonInterfaceServer : MonoBehaviour
         if (method == "GET")
         {
             System.Collections.Specialized.NameValueCollection queryParams = HttpUtility.ParseQueryString(request.Url.Query);
-            nameParam = queryParams["name"]; // Atribuição da variável aqui
-            string valueParam = queryParams["value"]; // <<-- Lê parâmetro 'value'
+            nameParam = queryParams["name"];
+            string valueParam = queryParams["value"]; // Lê parâmetro 'value'
 
             // --- Validação inicial ---
             if (string.IsNullOrEmpty(nameParam) && path != "/ping") { // Ping não precisa de 'name'
@@ -157,7 +157,7 @@ public class PythonInterfaceServer : MonoBehaviour
                                 // --- Execução na Thread Principal ---
                                 Guid reqId = DispatchToMainThreadAndWait(() =>
                                 {
-                                    // Chama o método do PortManager que você criou
+                                    // Chama o método do PortManager
                                     portManager.SetActuatorValue(nameParam, desiredState); // Usa o valor de 'desiredState'
                                     return $"OK: Atuador {nameParam} setado para {desiredState}";
                                 });

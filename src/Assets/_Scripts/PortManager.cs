@@ -73,7 +73,7 @@ public class PortManager : MonoBehaviour
         mechanism.OnActuatorChange(actuatorName, value);
     }
 
-    // Optional: Method to get the value of a sensor
+    // Method to get the value of a sensor
     public bool GetSensorValue(string sensorName)
     {
         switch (sensorName)
@@ -92,7 +92,7 @@ public class PortManager : MonoBehaviour
         }
     }
 
-    // Optional: Method to get the value of an actuator
+    // Method to get the value of an actuator
     public bool GetActuatorValue(string actuatorName)
     {
         switch (actuatorName)
